@@ -1,4 +1,3 @@
-using ElmetroCommon.ServiceDebug;
 using NUnit.Framework;
 
 namespace SMSPanel.WCFSendService
