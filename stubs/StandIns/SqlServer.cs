@@ -2,6 +2,7 @@
 // service sends, "uspUsers_GetTopParentUserIdByUsername @userName" (as sp_executesql), from
 // users.csv: one int row with the top parent's Id, or no row for an unknown user name.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -13,6 +14,8 @@ namespace StandIns
 {
     public static class SqlServer
     {
+        static readonly List<User> Users = User.Load();
+
         public static void Start(int port)
         {
             var listener = new TcpListener(IPAddress.Loopback, port);
@@ -116,7 +119,7 @@ namespace StandIns
         /// </summary>
         static byte[] Query(byte[] rpc)
         {
-            var topParentId = User.TopParentId(User.Load(), Parameter(rpc, "@userName"));
+            var topParentId = User.TopParentId(Users, Parameter(rpc, "@userName"));
             return Tokens(w =>
             {
                 w.Write(new byte[] { 0x81, 1, 0, 0, 0, 0, 0, 1, 0, 0x26, 4, 0 });
