@@ -40,6 +40,7 @@ namespace StandIns
                 return null;
             user.Credit -= toNumbers.Length;
             var ids = new List<long>();
+            var time = DateTime.Now.AddMinutes(sendDelay ?? 0);
             for (var i = 0; i < toNumbers.Length; i++)
             {
                 if (i == 0 || idPerNumber)
@@ -57,7 +58,7 @@ namespace StandIns
             void Store(string owner, int type, int i) => messages.Add((owner, type, new MessageInfo
             {
                 MessageId = messages.Count + 1, Sender = fromNumber, Receiver = toNumbers[i], Body = bodies[i],
-                ActionDateTime = DateTime.Now.AddMinutes(sendDelay ?? 0), IsRead = type == 2
+                ActionDateTime = time, IsRead = type == 2
             }));
 
             return ids.ToArray();
