@@ -1,6 +1,7 @@
 // Stand-in for an upstream SMS gateway (the one behind WebServiceSmsManager, or Braveza's): the
 // ISendService contract served from memory for the users under one top parent account, with the
-// telecom blacklist and filtered words of telecom.csv.
+// telecom blacklist and filtered words of telecom.csv. A flash message is only shown on the receiver's
+// screen, so it is not kept in the receiver's inbox.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,7 +33,7 @@ namespace StandIns
 
         /// <summary>Charges one credit a number and records each message; returns the new delivery ids.</summary>
         long[] Send(string userName, string password, string fromNumber, string[] toNumbers, string[] bodies,
-            bool idPerNumber, int? sendDelay, out int result)
+            bool isFlash, bool idPerNumber, int? sendDelay, out int result)
         {
             var user = Find(userName, password);
             result = user == null ? -1 : user.Credit < toNumbers.Length ? 2 : 1;
@@ -51,7 +52,7 @@ namespace StandIns
                 deliveries[lastId].Add((toNumbers[i], Lists["Blacklist"].Contains(toNumbers[i]) ? 7 : 1));
                 Store(userName, 2, i);
                 var receiver = users.FirstOrDefault(u => u.SenderNumbers.Contains(toNumbers[i]));
-                if (receiver != null)
+                if (receiver != null && !isFlash)
                     Store(receiver.UserName, 1, i);
             }
 
@@ -89,7 +90,7 @@ namespace StandIns
             string messageContent, bool isFlash, ref long[] recId, ref byte[] status)
         {
             var ids = Send(userName, password, fromNumber, toNumbers, toNumbers.Select(n => messageContent).ToArray(),
-                true, null, out var result);
+                isFlash, true, null, out var result);
             if (ids != null)
             {
                 recId = ids;
@@ -132,7 +133,7 @@ namespace StandIns
         public int SendBatchSmsDelay(string userName, string password, string fromNumber, string[] toNumbers,
             string messageContent, bool isFlash, out int batchSmsId, int? sendDelay) =>
             SendSmsLikeToLike(userName, password, fromNumber, toNumbers, toNumbers.Select(n => messageContent).ToArray(),
-                sendDelay, out batchSmsId);
+                isFlash, sendDelay, out batchSmsId);
 
         public int GetBatchDelivery(string userName, string password, int batchSmsId, out string[] numbers,
             out int[] deliveryStatus, int index, int count) =>
@@ -146,12 +147,12 @@ namespace StandIns
 
         public int SendSmsLikeToLike(string userName, string password, string fromNumber, string[] toNumbers,
             string[] messageContents, bool isFlash, out int smsId) =>
-            SendSmsLikeToLike(userName, password, fromNumber, toNumbers, messageContents, null, out smsId);
+            SendSmsLikeToLike(userName, password, fromNumber, toNumbers, messageContents, isFlash, null, out smsId);
 
         int SendSmsLikeToLike(string userName, string password, string fromNumber, string[] toNumbers,
-            string[] messageContents, int? sendDelay, out int smsId)
+            string[] messageContents, bool isFlash, int? sendDelay, out int smsId)
         {
-            var ids = Send(userName, password, fromNumber, toNumbers, messageContents, false, sendDelay, out var result);
+            var ids = Send(userName, password, fromNumber, toNumbers, messageContents, isFlash, false, sendDelay, out var result);
             smsId = (int)(ids?[0] ?? 0);
             return result;
         }
