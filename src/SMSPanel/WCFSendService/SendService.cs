@@ -102,7 +102,7 @@ namespace SMSPanel.WCFSendService
                 case 2201:
                     bool isNotBlocked;
                     // The blocked flag reported by this gateway is discarded.
-                    bravezaApi.SendSMS(userName, password, fromNumber, toNumbers, messageContent, isFlash, false, ref recId, ref status,
+                    bravezaApi.SendSMS(userName, password, fromNumber, toNumbers, messageContent, isFlash, true, ref recId, ref status,
                         out returnValue, out isNotBlocked);
                     break;
                 default:

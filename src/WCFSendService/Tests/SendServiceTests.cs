@@ -81,6 +81,11 @@ namespace WCFSendService.Tests
             string peerNumber)
         {
             var unread = client.GetInboxCount(peer, Password, false);
+            long[] recId = null;
+            byte[] status = null;
+            // A flash message is only shown, so it must not reach the peer's inbox.
+            client.SendSMS(user, Password, senderNumbers.Split(',')[0], new[] { peerNumber }, "flash", true, ref recId, ref status);
+            Assert.That(client.GetInboxCount(peer, Password, false), Is.EqualTo(unread));
             var body = Guid.NewGuid().ToString();
             SendSms(user, senderNumbers.Split(',')[0], body, peerNumber);
             Assert.That(client.GetInboxCount(peer, Password, false), Is.EqualTo(unread + 1));
