@@ -36,11 +36,14 @@ namespace WCFSendService.Tests
             client = new ChannelFactory<ISendService>(endpoint.Binding, endpoint.Address).CreateChannel();
         }
 
-        long[] SendSms(string user, string from, string body, params string[] toNumbers)
+        long[] SendSms(string user, string from, string body, params string[] toNumbers) =>
+            SendSms(user, from, body, false, toNumbers);
+
+        long[] SendSms(string user, string from, string body, bool isFlash, string[] toNumbers)
         {
             long[] recId = null;
             byte[] status = null;
-            Assert.That(client.SendSMS(user, Password, from, toNumbers, body, false, ref recId, ref status), Is.EqualTo(1));
+            Assert.That(client.SendSMS(user, Password, from, toNumbers, body, isFlash, ref recId, ref status), Is.EqualTo(1));
             Assert.That(status, Is.EqualTo(toNumbers.Select(n => n == Blacklisted ? 7 : 1)));
             return recId;
         }
@@ -81,13 +84,12 @@ namespace WCFSendService.Tests
             string peerNumber)
         {
             var unread = client.GetInboxCount(peer, Password, false);
-            long[] recId = null;
-            byte[] status = null;
+            var from = senderNumbers.Split(',')[0];
             // A flash message is only shown, so it must not reach the peer's inbox.
-            client.SendSMS(user, Password, senderNumbers.Split(',')[0], new[] { peerNumber }, "flash", true, ref recId, ref status);
+            SendSms(user, from, "flash", true, new[] { peerNumber });
             Assert.That(client.GetInboxCount(peer, Password, false), Is.EqualTo(unread));
             var body = Guid.NewGuid().ToString();
-            SendSms(user, senderNumbers.Split(',')[0], body, peerNumber);
+            SendSms(user, from, body, peerNumber);
             Assert.That(client.GetInboxCount(peer, Password, false), Is.EqualTo(unread + 1));
             Assert.That(client.GetMessages(peer, Password, 1, null, 1, 1000).Select(m => m.Body), Does.Contain(body));
             Assert.That(client.GetInboxCount(peer, Password, false), Is.EqualTo(0));
