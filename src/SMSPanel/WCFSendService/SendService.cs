@@ -192,16 +192,16 @@ namespace SMSPanel.WCFSendService
                     var bravezaApiMessages = bravezaApi.GetMessages(userName, password, messageType, true, fromNumbers, index, true, count, true);
                     // Preallocated to the gateway count, so the returned list has exactly one
                     // entry per gateway message, in the same order.
-                    var l = new List<MessageInfo>(bravezaApiMessages.Length);
+                    var messages = new List<MessageInfo>(bravezaApiMessages.Length);
 
                     for (var i = 0; i < bravezaApiMessages.Length; i++)
                     {
                         var message = new MessageInfo();
                         CopyPropertiesTo(bravezaApiMessages[i], message);
-                        l.Add(message);
+                        messages.Add(message);
                     }
 
-                    return l;
+                    return messages;
                 default:
                     throw new SystemException("Fatal error!!!");
             }
