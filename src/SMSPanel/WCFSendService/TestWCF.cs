@@ -1,6 +1,5 @@
 using NUnit.Framework;
 using System;
-using System.Data.SqlTypes;
 
 namespace SMSPanel.WCFSendService
 {
@@ -39,14 +38,14 @@ namespace SMSPanel.WCFSendService
                 WebServiceSmsManager wcf = new WebServiceSmsManager();
                 int batchCode = 118373842;
                 int getBatchResult = wcf.GetBatchDelivery("demo.user", "PASSWORD_PLACEHOLDER"
-                    , batchCode, out var mobilies, out var deliveryStatuses, 1, 10);
+                    , batchCode, out var mobiles, out var deliveryStatuses, 1, 10);
                 // The out arrays are read only when the call returns 0; any other result skips the
                 // loop.
                 if(getBatchResult == 0)
                 {
                     var i = 0;
                     var resultString = "";
-                    foreach (var mobile in mobilies)
+                    foreach (var mobile in mobiles)
                     {
                         resultString = resultString + "\nmobile=" + mobile +
                             ", delivery status = " + TranslateGetDeliveryResult(deliveryStatuses[i]);
@@ -71,60 +70,60 @@ namespace SMSPanel.WCFSendService
 
             // Any status outside -5..10 matches no case and returns this empty string, not an
             // error.
-            var task = string.Empty;
+            var deliveryStatusResult = string.Empty;
             switch (deliveryStatus)
             {
                 case -5:
-                    task = "براي گرفتن گزارش تحويل حداقل يک دقيقه بعد از ارسال اقدام نماييد";
+                    deliveryStatusResult = "براي گرفتن گزارش تحويل حداقل يک دقيقه بعد از ارسال اقدام نماييد";
                     break;
                 case -4:
-                    task = "به علت اينکه پيام در صف ارسال مخابرات مي باشد، امکان گرفتن گزارش تحويل وجود ندارد";
+                    deliveryStatusResult = "به علت اينکه پيام در صف ارسال مخابرات مي باشد، امکان گرفتن گزارش تحويل وجود ندارد";
                     break;
                 case -3:
-                    task = "به علت اينکه مهلت يک هفته اي گرفتن گزارش پايان يافته است، امکان گرفتن گزارش تحويل  وجود ندارد";
+                    deliveryStatusResult = "به علت اينکه مهلت يک هفته اي گرفتن گزارش پايان يافته است، امکان گرفتن گزارش تحويل  وجود ندارد";
                     break;
                 case -2:
-                    task = "پيام با اين کد وجود ندارد (SmsId نامعتبر است)";
+                    deliveryStatusResult = "پيام با اين کد وجود ندارد (SmsId نامعتبر است)";
                     break;
                 case -1:
-                    task = "خطا در ارتباط با سرويس دهنده";
+                    deliveryStatusResult = "خطا در ارتباط با سرويس دهنده";
                     break;
                 case 0:
-                    task = "ارسال شده به مخابرات";
+                    deliveryStatusResult = "ارسال شده به مخابرات";
                     break;
                 case 1:
-                    task = "رسيده به گوشي";
+                    deliveryStatusResult = "رسيده به گوشي";
                     break;
                 case 2:
-                    task = "نرسيده به گوشي";
+                    deliveryStatusResult = "نرسيده به گوشي";
                     break;
                 case 3:
-                    task = "خطاي مخابراتي";
+                    deliveryStatusResult = "خطاي مخابراتي";
                     break;
                 case 4:
-                    task = "خطاي نامشخص";
+                    deliveryStatusResult = "خطاي نامشخص";
                     break;
                 case 5:
-                    task = "رسيده به مخابرات";
+                    deliveryStatusResult = "رسيده به مخابرات";
                     break;
                 case 6:
-                    task = "نرسيده به مخابرات";
+                    deliveryStatusResult = "نرسيده به مخابرات";
                     break;
                 case 7:
-                    task = "مسدود شده توسط مقصد";
+                    deliveryStatusResult = "مسدود شده توسط مقصد";
                     break;
                 case 8:
-                    task = "نامشخص";
+                    deliveryStatusResult = "نامشخص";
                     break;
                 case 9:
-                    task = "مخابرات پيام را مردود اعلام کرد";
+                    deliveryStatusResult = "مخابرات پيام را مردود اعلام کرد";
                     break;
                 case 10:
-                    task = "کنسل شده توسط اپراتور";
+                    deliveryStatusResult = "کنسل شده توسط اپراتور";
                     break;
             }
 
-            return task;
+            return deliveryStatusResult;
         }
     }
 }
